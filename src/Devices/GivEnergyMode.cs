@@ -98,8 +98,8 @@ namespace SOLNOTEC.Devices
 			{
 			onConsole?.Invoke(string.Format(av.mv(1323554740), ID, index));
 			// setPress does not change current itself; it hands this mode and the index to the
-			// account's akc.
-			Inverter.Account.akc(this, index);
+			// account's Apply.
+			Inverter.Account.Apply(this, index);
 			}
 
 

@@ -120,6 +120,12 @@ namespace SOLNOTEC.Devices
       foreach (SOLNOTECBaseDevice device in Children()) device.onConsole = console;
     }
 
+    /// <summary>Every inverter's devices, in inverter order.</summary>
+    public override IEnumerable<SOLNOTECBaseDevice> Children()
+    {
+      return Inverters.SelectMany(delegate(GivEnergyInverter i) { return i.devices(); });
+    }
+
     #endregion
 
     #region Link and teardown
@@ -498,7 +504,7 @@ namespace SOLNOTEC.Devices
     /// <summary>
     /// Posts schedule item index of mode to the inverter's preset endpoint and returns true when
     /// GivEnergy accepts it. A null response, or a body whose data is boolean false, counts as a
-    /// refusal: the mode is flagged Refused and updated, and the reason comes from the body's
+    /// refusal: the mode is flagged forceChanged and updated, and the reason comes from the body's
     /// message or else the HTTP status.
     /// </summary>
     internal bool Apply(GivEnergyMode mode, int index)
@@ -509,7 +515,7 @@ namespace SOLNOTEC.Devices
         if (mode == null || index < 0 || index >= mode.Items.Count)
           return false;
 
-        JObject settings = mode.ScheduleSettings(index);
+        JObject settings = mode.command(index);
 
         JToken response;
         string responseReason;
@@ -536,14 +542,14 @@ namespace SOLNOTEC.Devices
           if (responseObject != null && responseObject["message"] != null && responseObject["message"].Type == JTokenType.String)
             responseReason = (string) responseObject["message"];
           onError?.Invoke("Apply() refused - preset " + mode.Inverter.Serial + "/" + mode.Name + " " + mode.Items[index] + " - " + responseReason);
-          mode.Refused = true;
+          mode.forceChanged = true;
           onUpdate?.Invoke(mode);
           presetCountdown = 0;          // The next poll re-reads every preset so the keypad matches the cloud.
           return false;
         }
 
-        // onUpdate is raised only when applyScheduleItem returns true.
-        if (mode.applyScheduleItem(index))
+        // onUpdate is raised only when setCurrent returns true.
+        if (mode.setCurrent(index))
           onUpdate?.Invoke(mode);
         // Success also resets the countdown, so the next poll reads the preset back from the
         // cloud.
@@ -625,9 +631,9 @@ namespace SOLNOTEC.Devices
 
           once = true;
 
-          // When analyze returns false, this inverter's presets are neither read nor kept
+          // When updateStatus returns false, this inverter's presets are neither read nor kept
           // available.
-          if (!inverter.analyze(data, changed, presetsChecked))
+          if (!inverter.updateStatus(data, changed, presetsChecked))
             continue;
 
           if (enumerate)
@@ -746,14 +752,14 @@ namespace SOLNOTEC.Devices
         foreach (JToken row in rows)
         {
           JObject device = (row as JObject)?["inverter"] as JObject;
-          string serial = GivEnergyInverter.GetServicedSerial(device?["serial"]);
+          string serial = GivEnergyInverter.text(device?["serial"]);
           // Rows whose serial comes back empty, or repeats one already found, are skipped.
           if (serial == string.Empty || found.Any(delegate(GivEnergyInverter x) { return x.Serial == serial; }))
             continue;
 
           GivEnergyInverter existing = Inverters.FirstOrDefault(delegate(GivEnergyInverter i) { return i.Serial == serial; });
           if (existing != null)
-            existing.refreshIdentity(device);
+            existing.update(device);
           found.Add(existing ?? new GivEnergyInverter(this, serial, device) { onConsole = onConsole });
         }
 
@@ -776,7 +782,7 @@ namespace SOLNOTEC.Devices
       bool multiple = found.Count > 1;
 
       foreach (GivEnergyInverter inverter in found)
-        inverter.mountLog(multiple);
+        inverter.setShowSerial(multiple);
 
       // Replace the list without disposing its members, which may still be referenced elsewhere.
       Inverters = found;
@@ -818,9 +824,9 @@ namespace SOLNOTEC.Devices
             presetCountdown = 0;
           continue;
         }
-        // Every preset that was read counts as checked, whether or not Analyze reports a change.
-        GivEnergyMode mode = inverter.ModeFor(id);
-        if (mode.Analyze(preset))
+        // Every preset that was read counts as checked, whether or not update reports a change.
+        GivEnergyMode mode = inverter.getMode(id);
+        if (mode.update(preset))
           changed.Add(mode);
         presetsChecked.Add(mode);
       }

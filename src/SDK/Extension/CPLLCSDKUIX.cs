@@ -479,12 +479,12 @@ namespace SOLNOTEC.SDK.Extension
 		public static CPLLCSDKUIXButton openButton(CPLLCSDKDeviceSettings settings)
 		{
 			// Each ui text goes through cleanIt; active follows settings.hasOpen.
-			return new CPLLCSDKUIXButton() { icon = settings.iconOpen, text = settings.textOpen, uiText = CPLLCSDKUIX.cleanIt(settings.uiOpen), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiOpenFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiClosing), active = settings.hasOpen };
+			return new CPLLCSDKUIXButton() { icon = settings.iconOpen, text = settings.textOpen, uiText = CPLLCSDKUIX.cleanIt(settings.uiOpen), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiOpenFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiOpening), active = settings.hasOpen };
 		}
 
 		public static CPLLCSDKUIXButton closeButton(CPLLCSDKDeviceSettings settings)
 		{
-			return new CPLLCSDKUIXButton() { icon = settings.iconClose, text = settings.textClose, uiText = CPLLCSDKUIX.cleanIt(settings.uiClose), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiCloseFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiOpening), active = settings.hasClose };
+			return new CPLLCSDKUIXButton() { icon = settings.iconClose, text = settings.textClose, uiText = CPLLCSDKUIX.cleanIt(settings.uiClose), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiCloseFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiClosing), active = settings.hasClose };
 		}
 
 		public static CPLLCSDKUIXButton stopButton(SOLNOTECBaseDeviceOpenCloseStop device, CPLLCSDKDeviceSettings settings)
