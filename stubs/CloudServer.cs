@@ -1,6 +1,6 @@
 /*
  * Local replacement of the inverter cloud's HTTP API, serving and changing a JSON data file:
- * {"tokens":[...], "inverters":[{"inverter":{record}, "latest":{live data}, "presets":{id:{...}},
+ * {"tokens":[...], "expired":[tokens answered 402], "inverters":[{"inverter":{record}, "latest":{live data}, "presets":{id:{...}},
  * "refuse":"message"}]}. Records are served as they stand; "refuse" makes preset posts fail.
  * The file is read on every request, so a change to it shows at once; an unreadable file gives 500.
  * Usage: Stubs <port> <data file>
@@ -82,6 +82,8 @@ namespace Stubs
 			JObject data = JObject.Parse(File.ReadAllText(dataFile));
 			string token = (request.Headers["Authorization"] ?? string.Empty).Replace("Bearer ", string.Empty);
 			body = "{}";
+			if ((data["expired"] as JArray)?.Any(t => (string)t == token) == true)
+				return 402;
 			if (!(data["tokens"] as JArray).Any(t => (string)t == token))
 				return 401;
 			string[] path = request.Url.AbsolutePath.Substring("/v1/".Length).Split('/');
