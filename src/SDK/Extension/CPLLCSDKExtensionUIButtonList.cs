@@ -10,13 +10,11 @@ namespace SOLNOTEC.SDK.Extension
 {
 	public class CPLLCSDKExtensionUIButtonList : CPLLCSDKExtensionBase
 	{
-		protected readonly ICPLLCOwner owner;
 		protected readonly string[] ids;
 		protected readonly bool[] set;
 
 		public CPLLCSDKExtensionUIButtonList(ICPLLCOwner owner, string item, int number)
 		{
-			this.owner = owner;
 			ids = Enumerable.Range(1, number).Select(i => item + i).ToArray();
 			set = new bool[number];
 		}
@@ -24,12 +22,9 @@ namespace SOLNOTEC.SDK.Extension
 
 	public class CPLLCSDKExtensionUIListInterlock : CPLLCSDKExtensionUIButtonList
 	{
-		private readonly int coverType;
-
 		// At most maximum buttons.
 		public CPLLCSDKExtensionUIListInterlock(ICPLLCOwner owner, int coverType, int maximum, string item, int number) : base(owner, item, System.Math.Min(number, maximum))
 		{
-			this.coverType = coverType;
 		}
 
 		public string Current
@@ -52,11 +47,6 @@ namespace SOLNOTEC.SDK.Extension
 			{
 				set[i] = i == index;
 			}
-		}
-
-		public override string ToString()
-		{
-			return string.Format("interlock {0} {1} {2}", coverType, owner.isTesting, Current);
 		}
 	}
 }
