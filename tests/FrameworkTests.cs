@@ -64,11 +64,14 @@ namespace GivEnergy.Tests
 		[Fact]
 		public void HVAC_scaled_converts_Celsius_setpoints_to_a_Fahrenheit_device()
 		{
-			CPLLCHVACDevice device = new CPLLCHVACDevice { heat = new SOLNOTECRange { min = 50, max = 86, step = 1, value = 68 } };
+			CPLLCHVACDevice device = new CPLLCHVACDevice { heat = new SOLNOTECRange { min = 50, max = 86, step = 1, value = 68 }, auto = new SOLNOTECRange { min = 50, max = 95, step = 1, value = 90 } };
 			CPLLCSDKHVACScaled scaled = new CPLLCSDKHVACScaled(this, device, true);
 			Assert.Equal(10, scaled.heat.min);
 			Assert.Equal(30, scaled.heat.max);
 			Assert.Equal(20, scaled.heat.value);
+			Assert.Equal(32, scaled.auto.value);
+			scaled.pushAuto();
+			Assert.Equal(90, device.auto.value);
 			scaled.setHeatTemp(21.3);
 			Assert.Equal(70, device.heat.value);
 			scaled.setHeatTemp(35);

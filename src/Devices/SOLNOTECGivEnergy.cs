@@ -116,7 +116,8 @@ namespace SOLNOTEC.Devices
       // current.
       lock (httpLock)
         if (http != null) http.onConsole = console;
-      if (cycle != null) cycle.onConsole = console;
+      lock (stateLock)
+        if (cycle != null) cycle.onConsole = console;
       foreach (SOLNOTECBaseDevice device in Children()) device.onConsole = console;
     }
 
@@ -358,7 +359,7 @@ namespace SOLNOTEC.Devices
       cycle?.PollNow();
     }
 
-    /// <summary>Stops polling and abandons any outstanding refresh.</summary>
+    /// <summary>Stops polling, abandons any outstanding refresh and releases the session.</summary>
     public override void Dispose()
     {
       onConsole?.Invoke("Dispose()");
@@ -374,6 +375,12 @@ namespace SOLNOTEC.Devices
           cycle = null;
         }
         old?.Dispose();
+        // Taken under httpLock, like Link's swap, so a refresh still using the session ends first.
+        lock (httpLock)
+        {
+          http?.Dispose();
+          http = null;
+        }
         // SetLinked runs while isLinked is still true, so announced devices get their unavailable
         // update before the flag is cleared.
         if (isLinked) SetLinked(false);

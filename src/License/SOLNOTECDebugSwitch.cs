@@ -71,9 +71,10 @@ namespace SOLNOTEC.License
 		public void Dispose()
 			{
 			onConsole?.Invoke(av.mv(1323554114));
-			// disposed is set before teardown, so a poll or flag change arriving meanwhile returns
-			// early.
-			disposed = true;
+			// disposed is set under sync before teardown, so a poll or flag change arriving meanwhile
+			// returns early, and an update already inside the lock ends before the logger stops.
+			lock (sync)
+				disposed = true;
 
 			polling?.Dispose();
 			driverFlag?.Dispose();
@@ -165,13 +166,13 @@ namespace SOLNOTEC.License
 			{
 			onConsole?.Invoke(av.mv(1323554183));
 
-			if (disposed)
-				return;
-
 			bool	o;
 
 			lock (sync)
 				{
+				if (disposed)
+					return;
+
 				// atStart keeps the result true for good; otherwise any one source is enough.
 				o = atStart ||
 					alsoOnState ||

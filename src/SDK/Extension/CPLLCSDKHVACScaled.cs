@@ -120,8 +120,8 @@ namespace SOLNOTEC.SDK.Extension
 			auto = this.scaleRange(this.Device.auto);
 			slab = this.scaleRange(this.Device.slab);
 			// Runs after all four ranges are scaled, so the shown auto setpoint is clamped into
-			// the shown heat range.
-			auto.value = Math.Min(Math.Max(auto.value, heat.min), heat.max);
+			// the shown auto range.
+			auto.value = Math.Min(Math.Max(auto.value, auto.min), auto.max);
 		}
 
 		// celsius conversion and scaling
