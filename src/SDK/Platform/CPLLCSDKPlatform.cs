@@ -122,13 +122,13 @@ namespace SOLNOTEC.SDK.Platform
 			display(name + " settings " + string.Join(", ", settings.errorKeys));
 		}
 
-		protected CPLLCSDKPlatformSettings gep()
+		protected CPLLCSDKPlatformSettings platformSettings()
 		{
 			return settings;
 		}
 
 		// The keys of links still running.
-		protected ICollection geq()
+		protected ICollection pendingLinks()
 		{
 			lock (pending)
 				return pending.ToArray();
@@ -186,7 +186,7 @@ namespace SOLNOTEC.SDK.Platform
 		// pairing
 
 		// Hands the extensions what the host is shown.
-		protected Action<string> geg()
+		protected Action<string> hostDisplay()
 		{
 			return display;
 		}

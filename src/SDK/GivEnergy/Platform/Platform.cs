@@ -86,12 +86,12 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 				action(av.mv(1323470127));
 			}
 			this.beginPlatform(true);
-			this.gep().addString(av.mv(1323470299), av.mv(1323470318), av.mv(1323470216), string.Empty, true, true);
-			this.gep().addPollingSeconds(60, 30, 3600, av.mv(1323469952), null);
-			this.gep().addNativeSensors();
+			this.platformSettings().addString(av.mv(1323470299), av.mv(1323470318), av.mv(1323470216), string.Empty, true, true);
+			this.platformSettings().addPollingSeconds(60, 30, 3600, av.mv(1323469952), null);
+			this.platformSettings().addNativeSensors();
 			// Errors attach to the API-key setting, named by the same encoded key passed to
 			// addString.
-			this.gep().errorsOn(av.mv(1323534592), new string[1] {
+			this.platformSettings().errorsOn(av.mv(1323534592), new string[1] {
 				av.mv(1323470299)
 				});
 			this.endPlatform();
@@ -123,11 +123,11 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 			{
 				action(string.Format(av.mv(1323469686), (object)av.mv(1323470554), (object)applyAction, (object)configuration));
 			}
-			// Acts only on a link step and only while geq() is empty.
-			if (this.isLinkStep(applyAction, configuration) && this.geq().Count == 0)
+			// Acts only on a link step and only while pendingLinks() is empty.
+			if (this.isLinkStep(applyAction, configuration) && this.pendingLinks().Count == 0)
 			{
-				string apiKey = (this.gep().getString(av.mv(1323470299)) ?? string.Empty).Trim();
-				int seconds = this.gep().getPollingSeconds(null);
+				string apiKey = (this.platformSettings().getString(av.mv(1323470299)) ?? string.Empty).Trim();
+				int seconds = this.platformSettings().getPollingSeconds(null);
 				// The key combines API key and polling seconds, so changing either relinks; an
 				// unchanged key relinks only after a refused login.
 				string key = string.Format(av.mv(1323506781), (object)apiKey, (object)seconds);
@@ -214,14 +214,14 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 			switch (device)
 			{
 				case global::SOLNOTEC.Devices.GivEnergySensor sensor:
-					return (IPlatformExtension)new CPLLCSDKPairedSensor((CPLLCSDKPlatform)this, (SOLNOTECSensorDevice)sensor, this.geg(), global::SOLNOTEC.SDK.Device.SOLNOTECSensorKind.none, (string)null, (string)null, (string)null, (string)null, (string)null, (IEnumerable<KeyValuePair<string, string>>)null, (Action<CPLLCSDKPairedSensor>)null);
+					return (IPlatformExtension)new CPLLCSDKPairedSensor((CPLLCSDKPlatform)this, (SOLNOTECSensorDevice)sensor, this.hostDisplay(), global::SOLNOTEC.SDK.Device.SOLNOTECSensorKind.none, (string)null, (string)null, (string)null, (string)null, (string)null, (IEnumerable<KeyValuePair<string, string>>)null, (Action<CPLLCSDKPairedSensor>)null);
 
 				case global::SOLNOTEC.Devices.GivEnergyMode givEnergyMode:
 					// Preset picks one label shared by every item and the list kind; the button
 					// count equals the item count.
 					string str = givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323469329) : av.mv(1323529422);
 					List<string[]> list = ((IEnumerable<string>)givEnergyMode.Items).Select<string, string[]>((Func<string, string[]>)(a => new string[2] { a, str })).ToList<string[]>();
-					CPLLCSDKPairedButtonList buttonList = new CPLLCSDKPairedButtonList((CPLLCSDKPlatform)this, (SOLNOTECListButtonsDevice)givEnergyMode, givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323554683) : av.mv(1323554663), (string[])null, (string)null, list.Count, this.geg(), (IEnumerable<string[]>)list);
+					CPLLCSDKPairedButtonList buttonList = new CPLLCSDKPairedButtonList((CPLLCSDKPlatform)this, (SOLNOTECListButtonsDevice)givEnergyMode, givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323554683) : av.mv(1323554663), (string[])null, (string)null, list.Count, this.hostDisplay(), (IEnumerable<string[]>)list);
 					buttonList.Settings.useSaveState = false;
 					buttonList.Settings.uiTitle = givEnergyMode.Name;
 					return (IPlatformExtension)buttonList;
