@@ -41,7 +41,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 			{
 				this.definePlatform();
 				this.setupLink();
-				this.useApply(new Action<DataDrivenConfigurationController.ApplyConfigurationAction, string>(this.applyConfiguration));
+				this.useApply(this.applyConfiguration);
 			}
 			catch (Exception ex)
 			{
@@ -53,11 +53,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		public override void Dispose()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323470187));
-			}
+			this.onConsole?.Invoke(av.mv(1323470187));
 			// Set before the link object is disposed, so callbacks raised during disposal already
 			// see it.
 			this.isDisposed = true;
@@ -67,11 +63,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		protected override void handleDebug()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323470091));
-			}
+			this.onConsole?.Invoke(av.mv(1323470091));
 			base.handleDebug();
 			// The link object keeps its own console delegate, so it gets the current one again
 			// after the base class applies the debug change.
@@ -80,11 +72,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		private void definePlatform()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323470127));
-			}
+			this.onConsole?.Invoke(av.mv(1323470127));
 			this.beginPlatform(true);
 			this.platformSettings().addString(av.mv(1323470299), av.mv(1323470318), av.mv(1323470216), string.Empty, true, true);
 			this.platformSettings().addPollingSeconds(60, 30, 3600, av.mv(1323469952), null);
@@ -99,30 +87,22 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		private void setupLink()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323469632));
-			}
+			this.onConsole?.Invoke(av.mv(1323469632));
 			SOLNOTEC.Support.FillIns fillIns = new SOLNOTEC.Support.FillIns(Assembly.GetExecutingAssembly(), av.mv(1323470578));
 			this.linkParameter = fillIns.getParameter(av.mv(1323469677), string.Empty);
-			this.givEnergy.onException = new Action<string, Exception>(this.onException);
-			this.givEnergy.onError = new Action<string>(this.onError);
-			this.givEnergy.onInvalidToken = new Action(this.invalidTokenReported);
-			this.givEnergy.onAdd = new Action<SOLNOTECBaseDevice>(this.addDevice);
-			this.givEnergy.onUpdate = new Action<SOLNOTECBaseDevice>(this.onUpdate);
-			this.givEnergy.onBegin = new Action(this.linkBegun);
-			this.givEnergy.onEnd = new Action(this.linkDone);
+			this.givEnergy.onException = this.onException;
+			this.givEnergy.onError = this.onError;
+			this.givEnergy.onInvalidToken = this.invalidTokenReported;
+			this.givEnergy.onAdd = this.addDevice;
+			this.givEnergy.onUpdate = this.onUpdate;
+			this.givEnergy.onBegin = this.linkBegun;
+			this.givEnergy.onEnd = this.linkDone;
 			this.givEnergy.setConsole(this.onConsole);
 		}
 
 		private void applyConfiguration(DataDrivenConfigurationController.ApplyConfigurationAction applyAction, string configuration)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(string.Format(av.mv(1323469686), (object)av.mv(1323470554), (object)applyAction, (object)configuration));
-			}
+			this.onConsole?.Invoke(string.Format(av.mv(1323469686), av.mv(1323470554), applyAction, configuration));
 			// Acts only on a link step and only while pendingLinks() is empty.
 			if (this.isLinkStep(applyAction, configuration) && this.pendingLinks().Count == 0)
 			{
@@ -130,32 +110,28 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 				int seconds = this.platformSettings().getPollingSeconds(null);
 				// The key combines API key and polling seconds, so changing either relinks; an
 				// unchanged key relinks only after a refused login.
-				string key = string.Format(av.mv(1323506781), (object)apiKey, (object)seconds);
+				string key = string.Format(av.mv(1323506781), apiKey, seconds);
 				if (key != this.linkedKey || this.givEnergy.wasRefused)
 				{
 					// An empty key counts as a failed login without calling checkLogin. false ends
 					// in invalidToken with no link; null reports an error but still links; true
 					// links.
-					bool? login = apiKey == string.Empty ? new bool?(false) : this.givEnergy.checkLogin(apiKey, this.linkParameter);
-					if (!login.GetValueOrDefault() & login.HasValue)
+					bool? login = apiKey == string.Empty ? false : this.givEnergy.checkLogin(apiKey, this.linkParameter);
+					if (login == false)
 					{
 						this.invalidToken();
 						return;
 					}
 					if (!login.HasValue)
 						this.onError(av.mv(1323469593));
-					this.linkInBackground(key, (Action)(() => this.linkAccount(apiKey, seconds)));
+					this.linkInBackground(key, () => this.linkAccount(apiKey, seconds));
 				}
 			}
 		}
 
 		private void linkAccount(string apiKey, int seconds)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(string.Format(av.mv(1323469802), (object)av.mv(1323470554), (object)seconds));
-			}
+			this.onConsole?.Invoke(string.Format(av.mv(1323469802), av.mv(1323470554), seconds));
 			// Disposal may come before the background work starts; after Link returns the flag is
 			// checked again, and if it is set the link object is disposed here too.
 			if (this.isDisposed)
@@ -176,11 +152,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		private void addDevice(SOLNOTECBaseDevice device)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323469740) + device.ID + av.mv(1323556252) + device.Name);
-			}
+			this.onConsole?.Invoke(av.mv(1323469740) + device.ID + av.mv(1323556252) + device.Name);
 			try
 			{
 				if (this.isDisposed)
@@ -195,7 +167,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 				}
 				else
 				{
-					this.pairDevice(device, (Func<IPlatformExtension>)(() => this.createExtension(device)));
+					this.pairDevice(device, () => this.createExtension(device));
 				}
 			}
 			catch (Exception ex)
@@ -206,41 +178,33 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 
 		private IPlatformExtension createExtension(SOLNOTECBaseDevice device)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323469427) + device.ID);
-			}
+			this.onConsole?.Invoke(av.mv(1323469427) + device.ID);
 			switch (device)
 			{
-				case global::SOLNOTEC.Devices.GivEnergySensor sensor:
-					return (IPlatformExtension)new CPLLCSDKPairedSensor((CPLLCSDKPlatform)this, (SOLNOTECSensorDevice)sensor, this.hostDisplay(), global::SOLNOTEC.SDK.Device.SOLNOTECSensorKind.none, (string)null, (string)null, (string)null, (string)null, (string)null, (IEnumerable<KeyValuePair<string, string>>)null, (Action<CPLLCSDKPairedSensor>)null);
+				case SOLNOTEC.Devices.GivEnergySensor sensor:
+					return new CPLLCSDKPairedSensor(this, sensor, this.hostDisplay(), SOLNOTEC.SDK.Device.SOLNOTECSensorKind.none, null, null, null, null, null, null, null);
 
-				case global::SOLNOTEC.Devices.GivEnergyMode givEnergyMode:
+				case SOLNOTEC.Devices.GivEnergyMode givEnergyMode:
 					// Preset picks one label shared by every item and the list kind; the button
 					// count equals the item count.
-					string str = givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323469329) : av.mv(1323529422);
-					List<string[]> list = ((IEnumerable<string>)givEnergyMode.Items).Select<string, string[]>((Func<string, string[]>)(a => new string[2] { a, str })).ToList<string[]>();
-					CPLLCSDKPairedButtonList buttonList = new CPLLCSDKPairedButtonList((CPLLCSDKPlatform)this, (SOLNOTECListButtonsDevice)givEnergyMode, givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323554683) : av.mv(1323554663), (string[])null, (string)null, list.Count, this.hostDisplay(), (IEnumerable<string[]>)list);
+					string label = givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323469329) : av.mv(1323529422);
+					List<string[]> list = givEnergyMode.Items.Select(a => new string[2] { a, label }).ToList();
+					CPLLCSDKPairedButtonList buttonList = new CPLLCSDKPairedButtonList(this, givEnergyMode, givEnergyMode.Preset == av.mv(1323551339) ? av.mv(1323554683) : av.mv(1323554663), null, null, list.Count, this.hostDisplay(), list);
 					buttonList.Settings.useSaveState = false;
 					buttonList.Settings.uiTitle = givEnergyMode.Name;
-					return (IPlatformExtension)buttonList;
+					return buttonList;
 				// Any other device type gets null.
 				default:
-					return (IPlatformExtension)null;
+					return null;
 			}
 		}
 
 		protected override void onPairedAgain(IPlatformExtension old, IPlatformExtension fresh, SOLNOTECBaseDevice device)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(av.mv(1323469341) + device.ID);
-			}
+			this.onConsole?.Invoke(av.mv(1323469341) + device.ID);
 			// Only a fresh button list for a mode device gets its title reset from the device
 			// name.
-			if (!(fresh is CPLLCSDKPairedButtonList sdkPairedButtonList) || !(device is global::SOLNOTEC.Devices.GivEnergyMode))
+			if (!(fresh is CPLLCSDKPairedButtonList sdkPairedButtonList) || !(device is SOLNOTEC.Devices.GivEnergyMode))
 				return;
 			sdkPairedButtonList.Settings.uiTitle = device.Name;
 		}
@@ -250,10 +214,7 @@ namespace SOLNOTEC.SDK.GivEnergy.Platform
 		/// </summary>
 		private void invalidTokenReported()
 		{
-			Action<string> action = this.onConsole;
-			if (action == null)
-				return;
-			action(av.mv(1323469506));
+			this.onConsole?.Invoke(av.mv(1323469506));
 		}
 
 		private void linkDone()
