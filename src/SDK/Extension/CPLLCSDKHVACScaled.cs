@@ -76,7 +76,7 @@ namespace SOLNOTEC.SDK.Extension
 		{
 			if (!(this.getOwner()?.isTesting ?? true))
 			{
-				return (Action<string>)null;
+				return null;
 			}
 			return onConsole;
 		}
@@ -92,7 +92,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void refresh()
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323497958), (object)Name, (object)this.Device));
+			testConsole()?.Invoke(string.Format(av.mv(1323497958), Name, this.Device));
 			isOn = this.Device.isOn;
 			isAvailable = this.Device.isAvailable;
 			isInitialized = this.Device.isInitialized;
@@ -215,38 +215,38 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void setHeatTemp(double temp)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323497489), (object)Name, (object)temp));
+			testConsole()?.Invoke(string.Format(av.mv(1323497489), Name, temp));
 			// The clamp uses the wrapped device's unscaled heat range, in device units.
 			this.Device.setHeatTemp(this.toDevice(temp, this.Device.heat));
 		}
 
 		public override void setCoolTemp(double temp)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323497535), (object)Name, (object)temp));
+			testConsole()?.Invoke(string.Format(av.mv(1323497535), Name, temp));
 			this.Device.setCoolTemp(this.toDevice(temp, this.Device.cool));
 		}
 
 		public override void setAutoTemp(double temp)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323497709), (object)Name, (object)temp));
+			testConsole()?.Invoke(string.Format(av.mv(1323497709), Name, temp));
 			this.Device.setAutoTemp(this.toDevice(temp, this.Device.auto));
 		}
 
 		public override void setSlabTemp(double temp)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323497627), (object)Name, (object)temp));
+			testConsole()?.Invoke(string.Format(av.mv(1323497627), Name, temp));
 			this.Device.setSlabTemp(this.toDevice(temp, this.Device.slab));
 		}
 
 		public override void setSlabOn(bool on)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323468617), (object)Name, (object)on));
+			testConsole()?.Invoke(string.Format(av.mv(1323468617), Name, on));
 			this.Device.setSlabOn(on);
 		}
 
 		public override void setFanSpeed(int speed)
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323468661), (object)Name, (object)speed));
+			testConsole()?.Invoke(string.Format(av.mv(1323468661), Name, speed));
 			this.Device.setFanSpeed(speed);
 		}
 
@@ -260,7 +260,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void pushHeat()
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323468590), (object)Name, (object)heat.value));
+			testConsole()?.Invoke(string.Format(av.mv(1323468590), Name, heat.value));
 			// Stores the converted, snapped and clamped value in the device's heat range without
 			// calling setHeatTemp; pushCool and pushAuto do the same.
 			this.Device.heat.value = this.toDevice(heat.value, this.Device.heat);
@@ -268,13 +268,13 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void pushCool()
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323468763), (object)Name, (object)cool.value));
+			testConsole()?.Invoke(string.Format(av.mv(1323468763), Name, cool.value));
 			this.Device.cool.value = this.toDevice(cool.value, this.Device.cool);
 		}
 
 		public void pushAuto()
 		{
-			testConsole()?.Invoke(string.Format(av.mv(1323468676), (object)Name, (object)auto.value));
+			testConsole()?.Invoke(string.Format(av.mv(1323468676), Name, auto.value));
 			this.Device.auto.value = this.toDevice(auto.value, this.Device.auto);
 		}
 

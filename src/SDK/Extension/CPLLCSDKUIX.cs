@@ -89,12 +89,12 @@ namespace SOLNOTEC.SDK.Extension
 			string roomValue = fixedBool(room);
 			// The line-ending fragment is passed into each format string, so every header line
 			// ends the same way.
-			return av.mv(1323468312) + string.Format(av.mv(1323468431), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323468057), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323468093), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323468180), new object[] {
+			return av.mv(1323468312) + string.Format(av.mv(1323468431), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323468057), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323468093), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323468180), new object[] {
 					av.mv(1323550302),
 					homeValue,
 					roomValue,
 					av.mv(1323468046)
-				}) + string.Format(av.mv(1323467882), (object)av.mv(1323550302), (object)av.mv(1323468046));
+				}) + string.Format(av.mv(1323467882), av.mv(1323550302), av.mv(1323468046));
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace SOLNOTEC.SDK.Extension
 				tileValue = av.mv(1323467778);
 			}
 			string clickValue = !click ? string.Empty : av.mv(1323467813);
-			return av.mv(1323468312) + string.Format(av.mv(1323467971), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323467967), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323467619), new object[] {
+			return av.mv(1323468312) + string.Format(av.mv(1323467971), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323467967), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323467619), new object[] {
 					av.mv(1323550302),
 					tileValue,
 					clickValue,
@@ -133,7 +133,7 @@ namespace SOLNOTEC.SDK.Extension
 					homeValue,
 					roomValue,
 					av.mv(1323468046)
-				}) + string.Format(av.mv(1323467882), (object)av.mv(1323550302), (object)av.mv(1323468046));
+				}) + string.Format(av.mv(1323467882), av.mv(1323550302), av.mv(1323468046));
 		}
 
 		// Driver Tiles
@@ -155,7 +155,7 @@ namespace SOLNOTEC.SDK.Extension
 					page,
 					defaultValue,
 					av.mv(1323468046)
-				}) + string.Format(av.mv(1323467477), (object)av.mv(1323550302), (object)av.mv(1323468046));
+				}) + string.Format(av.mv(1323467477), av.mv(1323550302), av.mv(1323468046));
 		}
 
 		public static string uiPageSubTitle(string page)
@@ -165,18 +165,18 @@ namespace SOLNOTEC.SDK.Extension
 
 		public static string uiPageBegin(string page, string title, string inputParameters = null)
 		{
-			string begin = string.Format(av.mv(1323467500), (object)av.mv(1323550302), (object)page);
+			string begin = string.Format(av.mv(1323467500), av.mv(1323550302), page);
 			// The input-parameter block is written only when inputParameters is given; the
 			// subtitle comes from the page name via uiPageSubTitle.
 			string input = string.IsNullOrEmpty(inputParameters) ? string.Empty : av.mv(1323467447) + inputParameters + av.mv(1323467087);
-			return begin + av.mv(1323467403) + title + av.mv(1323467417) + CPLLCSDKUIX.uiPageSubTitle(page) + av.mv(1323467437) + input + av.mv(1323513990) + string.Format(av.mv(1323467477), (object)av.mv(1323550302), (object)av.mv(1323468046));
+			return begin + av.mv(1323467403) + title + av.mv(1323467417) + CPLLCSDKUIX.uiPageSubTitle(page) + av.mv(1323467437) + input + av.mv(1323513990) + string.Format(av.mv(1323467477), av.mv(1323550302), av.mv(1323468046));
 		}
 
 		// Driver Page close
 
 		public static string uiPageEnd()
 		{
-			return string.Format(av.mv(1323467094), (object)av.mv(1323550302), (object)av.mv(1323468046)) + string.Format(av.mv(1323467120), (object)av.mv(1323550302), (object)av.mv(1323468046));
+			return string.Format(av.mv(1323467094), av.mv(1323550302), av.mv(1323468046)) + string.Format(av.mv(1323467120), av.mv(1323550302), av.mv(1323468046));
 		}
 
 		public static string uiAlertsBegin(int indent = 3)
@@ -195,7 +195,7 @@ namespace SOLNOTEC.SDK.Extension
 		{
 			// Without alerts a fixed fragment is written; otherwise the alerts text sits between
 			// uiAlertsBegin and uiAlertsEnd at their default indent of 3.
-			return string.Format(av.mv(1323467053), (object)av.mv(1323550302), (object)av.mv(1323468046)) + (string.IsNullOrEmpty(alerts) ? string.Format(av.mv(1323467204), (object)av.mv(1323550302), (object)av.mv(1323468046)) : CPLLCSDKUIX.uiAlertsBegin() + alerts + CPLLCSDKUIX.uiAlertsEnd()) + av.mv(1323467231);
+			return string.Format(av.mv(1323467053), av.mv(1323550302), av.mv(1323468046)) + (string.IsNullOrEmpty(alerts) ? string.Format(av.mv(1323467204), av.mv(1323550302), av.mv(1323468046)) : CPLLCSDKUIX.uiAlertsBegin() + alerts + CPLLCSDKUIX.uiAlertsEnd()) + av.mv(1323467231);
 		}
 
 		/// <summary>
@@ -238,12 +238,12 @@ namespace SOLNOTEC.SDK.Extension
 
 		public static string uiBeginOfLine(string element, int indent)
 		{
-			return string.Format(av.mv(1323466876), (object)new string(' ', indent), (object)element);
+			return string.Format(av.mv(1323466876), new string(' ', indent), element);
 		}
 
 		public static string uiBeginOfLine(int indent)
 		{
-			return new string(' ', indent) ?? string.Empty;
+			return new string(' ', indent);
 		}
 
 		public static string uiNewLine(int indent)
@@ -491,9 +491,7 @@ namespace SOLNOTEC.SDK.Extension
 		{
 			// Unlike the open and close buttons, active comes from the device's hasStop, and the
 			// stop text also serves as the moving text.
-			return new CPLLCSDKUIXButton() { icon = settings.iconStop, text = settings.textStop
-
-			  , uiText = CPLLCSDKUIX.cleanIt(settings.uiStop), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiStopFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiStop), active = device.hasStop };
+			return new CPLLCSDKUIXButton() { icon = settings.iconStop, text = settings.textStop, uiText = CPLLCSDKUIX.cleanIt(settings.uiStop), uiFeedback = CPLLCSDKUIX.cleanIt(settings.uiStopFeedback), uiMoving = CPLLCSDKUIX.cleanIt(settings.uiStop), active = device.hasStop };
 		}
 	}
 }
