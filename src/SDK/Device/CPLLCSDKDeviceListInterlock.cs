@@ -26,7 +26,7 @@ namespace SOLNOTEC.SDK.Device
         // button) version of the SDK extension instead of the plain list.
         protected override CPLLCSDKExtensionUIButtonList newList(string item, int number)
         {
-            onConsole?.Invoke($"(device) [{_editor.Name}] {item} {number} New List" + $"Interlock");
+            onConsole?.Invoke($"(device) [{_editor.Name}] {item} {number} New ListInterlock");
 
             // Hands the owner, the editor's coverType, the item and the number to the interlock
             // extension.
@@ -44,7 +44,7 @@ namespace SOLNOTEC.SDK.Device
         public void setMode(string mode)
         {
             // This message is written before the cast, so it appears even when no mode gets set.
-            onConsole?.Invoke("(device) [" + _editor.Name + $"] setMode " + mode);
+            onConsole?.Invoke("(device) [" + _editor.Name + "] setMode " + mode);
             (_list as CPLLCSDKExtensionUIListInterlock)?.setMode(mode);
         }
     }
