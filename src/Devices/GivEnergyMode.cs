@@ -120,7 +120,7 @@ namespace SOLNOTEC.Devices
 			{
 			onConsole?.Invoke(string.Format(av.mv(1323554325), ID, index));
 
-			bool	c = current != index;
+			bool	changed = current != index;
 
 			current = index;
 			// isOn reads differently per preset: the first preset is on at index 0, the others at
@@ -129,7 +129,7 @@ namespace SOLNOTEC.Devices
 					index == 0 :
 					index != 0;
 
-			return c;
+			return changed;
 			}
 
 
@@ -138,40 +138,40 @@ namespace SOLNOTEC.Devices
 			{
 			onConsole?.Invoke(av.mv(1323554362) + ID + av.mv(1323550302) + data.ToString(Formatting.None));
 
-			int		c;
+			int		index;
 
 			if (Preset == av.mv(1323551339))
 				{
-				JToken	d = data[av.mv(1323554311)];
+				JToken	value = data[av.mv(1323554311)];
 
-				if (d == null ||
-					d.Type == JTokenType.Null)
+				if (value == null ||
+					value.Type == JTokenType.Null)
 					return false;
 
 				// Mirrors command, where true maps to index 0 and anything else to 1; isTrue also
 				// accepts matching text.
-				c = !isTrue(d) ? 1 : 0;
+				index = !isTrue(value) ? 1 : 0;
 				}
 			else
 				{
-				JToken	d = data[av.mv(1323554426)];
+				JToken	value = data[av.mv(1323554426)];
 
-				if (d == null ||
-					d.Type == JTokenType.Null)
+				if (value == null ||
+					value.Type == JTokenType.Null)
 					return false;
 
 				// The cast truncates, so 2.7 gives 2, and unparsable text gives 0; an index
 				// outside Items is ignored and reports no change.
-				c = (int)GivEnergyInverter.number(d);
+				index = (int)GivEnergyInverter.number(value);
 
-				if (c < 0 ||
-					c >= Items.Count)
+				if (index < 0 ||
+					index >= Items.Count)
 					return false;
 				}
 
 			// setCurrent is evaluated first, so the index is stored even when only forceChanged
 			// makes the result true.
-			bool	changed = setCurrent(c) || forceChanged;
+			bool	changed = setCurrent(index) || forceChanged;
 
 			forceChanged = false;
 			return changed;
@@ -184,13 +184,13 @@ namespace SOLNOTEC.Devices
 			if (token.Type == JTokenType.Boolean)
 				return (bool)token;
 
-			string	n = GivEnergyInverter.text(token).Trim().ToLowerInvariant();
+			string	text = GivEnergyInverter.text(token).Trim().ToLowerInvariant();
 
 			// Non-boolean tokens are compared after trimming and lowering, so padded or upper-case
 			// text still matches.
-			return n == av.mv(1323554518) ||
-				   n == av.mv(1323554531) ||
-				   n == av.mv(1323550365);
+			return text == av.mv(1323554518) ||
+				   text == av.mv(1323554531) ||
+				   text == av.mv(1323550365);
 			}
 		}
 	}

@@ -43,15 +43,15 @@ namespace SOLNOTEC.Devices
 
 			// Counts as a change while powerReported is false or when the value differs at all,
 			// since the comparison is exact.
-			bool	e = !powerMeter.powerReported ||
+			bool	changed = !powerMeter.powerReported ||
 						powerMeter.power != power;
 
 			powerMeter.power = power;
 
-			if (e)
+			if (changed)
 				lastSeen = DateTime.Now;
 
-			return e;
+			return changed;
 			}
 
 
@@ -60,13 +60,13 @@ namespace SOLNOTEC.Devices
 			{
 			onConsole?.Invoke(string.Format(av.mv(1323554450), ID, level, power));
 
-			bool	e = update(power);
+			bool	changed = update(power);
 
 			// A negative level means no level is known; the stored level is left as it was and
 			// cannot cause a change.
 			if (level >= 0)
 				{
-				e |= !batteryLevelReported ||
+				changed |= !batteryLevelReported ||
 					 batteryLevel != level;
 
 				batteryLevel = level;
@@ -75,10 +75,10 @@ namespace SOLNOTEC.Devices
 			// isOn follows the sign of power alone, so zero or negative power is off.
 			isOn = power > 0;
 
-			if (e)
+			if (changed)
 				lastSeen = DateTime.Now;
 
-			return e;
+			return changed;
 			}
 		}
 	}

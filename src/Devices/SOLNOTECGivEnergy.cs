@@ -31,7 +31,7 @@ namespace SOLNOTEC.Devices
     public const string cHost = "https://api.givenergy.cloud/v1/";
     public const string cManufacturer = "GivEnergy";
     /// <summary>
-    /// Number of polls that skip preset reads after each full read; RefreshAsync reloads
+    /// Number of polls that skip preset reads after each full read; RefreshPass reloads
     /// presetCountdown from this value.
     /// </summary>
     public const int cPresetPolls = 10;
@@ -47,7 +47,7 @@ namespace SOLNOTEC.Devices
     /// </summary>
     string Token = string.Empty;
     /// <summary>
-    /// Set when Link gets no token or a request meets 401/403. While it is set, RefreshAsync does
+    /// Set when Link gets no token or a request meets 401/403. While it is set, RefreshPass does
     /// nothing and Poll stops the cycle; only Link clears it.
     /// </summary>
     bool refused;
@@ -188,7 +188,7 @@ namespace SOLNOTEC.Devices
           // The first refresh runs on the caller's thread, so Link blocks through discovery and
           // the first state reads.
           lock (httpLock)
-            refreshed = RefreshAsync(gen);
+            refreshed = RefreshPass(gen);
         }
         finally
         {
@@ -262,18 +262,18 @@ namespace SOLNOTEC.Devices
           return false;
 
         // Same normalisation as Link, kept local so the running link's Host is untouched.
-        string h = String.IsNullOrEmpty(apiHost?.Trim()) ? cHost : apiHost.Trim().TrimEnd('/') + "/";
+        string baseUrl = String.IsNullOrEmpty(apiHost?.Trim()) ? cHost : apiHost.Trim().TrimEnd('/') + "/";
 
         using (SOLNOTECHttp probe = new SOLNOTECHttp(false, true))
         {
           probe.onConsole = onConsole;
           probe.onException = onException;
           // Uses an 8-second timeout, independent of timeoutSeconds.
-          probe.Link(h, 8, "");
+          probe.Link(baseUrl, 8, "");
 
           // Reads the inverter list, the endpoint Discover pages through, with a one-off header
           // set built for this token.
-          probe.sendString(SOLNOTECHttp.cGet, h + "hardware/inverter", null, authHeaders(token), "");
+          probe.sendString(SOLNOTECHttp.cGet, baseUrl + "hardware/inverter", null, authHeaders(token), "");
 
           if (!probe.Answered)
             return null;             // Host unreachable - cannot decide.
@@ -321,7 +321,7 @@ namespace SOLNOTEC.Devices
       SOLNOTECPolling currentCycle = cycle;
       lock (httpLock)
       {
-        refreshed = RefreshAsync(gen);
+        refreshed = RefreshPass(gen);
       }
 
       if (gen != generation) return;                             // A newer link/teardown won while refreshing.
@@ -581,9 +581,9 @@ namespace SOLNOTEC.Devices
     /// current generation; a partial pass publishes what changed through TryCommit and returns
     /// false.
     /// </summary>
-    bool RefreshAsync(int gen)
+    bool RefreshPass(int gen)
     {
-      onConsole?.Invoke(string.Format("RefreshAsync({0}, {1})", gen, isLinked));
+      onConsole?.Invoke(string.Format("RefreshPass({0}, {1})", gen, isLinked));
 
       if (gen != generation || wasRefused) return false;
 
@@ -822,11 +822,11 @@ namespace SOLNOTEC.Devices
         if (preset == null)
         {
           // A transient failure keeps the mode available and asks for another preset read on the next poll.
-          GivEnergyMode nullable = id == GivEnergyMode.cEco ? inverter.Eco : inverter.Pause;
-          if (nullable != null && response == null && shouldRetryAfterNoAnswer())
-            presetsChecked.Add(nullable);
+          GivEnergyMode existing = id == GivEnergyMode.cEco ? inverter.Eco : inverter.Pause;
+          if (existing != null && response == null && shouldRetryAfterNoAnswer())
+            presetsChecked.Add(existing);
           // A failure such as 404, or a 2xx without a data object, leaves the mode out of
-          // presetsChecked, so RefreshAsync may mark it unavailable.
+          // presetsChecked, so RefreshPass may mark it unavailable.
           if (response == null && shouldRetryAfterNoAnswer())
             presetCountdown = 0;
           continue;

@@ -132,12 +132,12 @@ namespace SOLNOTEC.License
 			if (disposed)
 				return;
 
-			bool	b = false;
+			bool	alsoOnNow = false;
 
 			try
 				{
 				// An exception from the callback is reported and treated as false.
-				b = alsoOn?.Invoke() ?? false;
+				alsoOnNow = alsoOn?.Invoke() ?? false;
 				}
 			catch (Exception e)
 				{
@@ -146,10 +146,10 @@ namespace SOLNOTEC.License
 
 			// Only a change in the callback's result calls update, so a steady result causes no
 			// work.
-			if (b == alsoOnState)
+			if (alsoOnNow == alsoOnState)
 				return;
 
-			alsoOnState = b;
+			alsoOnState = alsoOnNow;
 			update();
 			}
 
@@ -166,7 +166,7 @@ namespace SOLNOTEC.License
 			{
 			onConsole?.Invoke(av.mv(1323554183));
 
-			bool	o;
+			bool	shouldBeOn;
 
 			lock (sync)
 				{
@@ -174,26 +174,26 @@ namespace SOLNOTEC.License
 					return;
 
 				// atStart keeps the result true for good; otherwise any one source is enough.
-				o = atStart ||
+				shouldBeOn = atStart ||
 					alsoOnState ||
 					(driverFlag?.isSet ?? false) ||
 					(allFlag?.isSet ?? false);
 
-				if (o == isOn)
+				if (shouldBeOn == isOn)
 					return;
 
 				CrestronConsole.PrintLine(module + av.mv(1323550302) +
 										  driverVersion + av.mv(1323554213) +
-										  (o ? av.mv(1323550365) : av.mv(1323550355)));
+										  (shouldBeOn ? av.mv(1323550365) : av.mv(1323550355)));
 
-				isOn = o;
+				isOn = shouldBeOn;
 
-				if (o)
+				if (shouldBeOn)
 					startLogging();
 				}
 
 			// Raised after the lock is released, so handlers do not run while sync is held.
-			onChanged?.Invoke(o);
+			onChanged?.Invoke(shouldBeOn);
 			}
 
 

@@ -103,12 +103,12 @@ namespace SOLNOTEC.License
 
             Match   match = Match.Empty;
 
-            foreach (string s in new[] { av.mv(1323553944), av.mv(1323553957) })
+            foreach (string prefix in new[] { av.mv(1323553944), av.mv(1323553957) })
                 {
                 // Each candidate prefix is escaped and joined to the same suffix pattern; the
                 // first match wins, and Match.Empty, whose Success is false, is returned if none
                 // match.
-                match = Regex.Match(response ?? string.Empty, Regex.Escape(s) + av.mv(1323553600));
+                match = Regex.Match(response ?? string.Empty, Regex.Escape(prefix) + av.mv(1323553600));
 
                 if (match.Success)
                     break;
