@@ -119,9 +119,6 @@ namespace SOLNOTEC.SDK.Extension
 			cool = this.scaleRange(this.Device.cool);
 			auto = this.scaleRange(this.Device.auto);
 			slab = this.scaleRange(this.Device.slab);
-			// Runs after all four ranges are scaled, so the shown auto setpoint is clamped into
-			// the shown auto range.
-			auto.value = Math.Min(Math.Max(auto.value, auto.min), auto.max);
 		}
 
 		// celsius conversion and scaling
